@@ -8,7 +8,7 @@ namespace SeldaNex
         internal string FullName { get; private set; }
         internal string Name { get; set; }
        
-        internal SeldaNex.AssemblyProperty AssemblyProperty { get; private set; }
+        internal AssemblyProperty AssemblyProperty { get; private set; }
         internal ElementTypes ElementType { get; set; }
         #endregion
 
@@ -131,7 +131,7 @@ namespace SeldaNex
 
         #region ctors
 
-        internal TypeProperties(string FullName, SeldaNex.AssemblyProperty assemblyProperty, Type Type, string Name)
+        internal TypeProperties(string FullName, AssemblyProperty assemblyProperty, Type Type, string Name)
             : base(FullName, assemblyProperty)
         {
             this.Type = Type;

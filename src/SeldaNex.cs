@@ -593,7 +593,8 @@ namespace SeldaNex
       AssemblyName assemblyName = myAssemblyProperty.AssemblyName;
       result.identity = assemblyName.Name;
       result.version = assemblyName.Version.ToString();
-      result.strongName = (assemblyName.GetPublicKey() != null);
+      result.strongName = (assemblyName.GetPublicKey() != null && assemblyName.GetPublicKey().Length > 0);
+      assemblyPaths.TryGetValue(name, out result.path);
       return result;
     }
 
@@ -1300,8 +1301,8 @@ namespace SeldaNex
     /// <returns></returns>
     internal static string FullName2DisplayName(string fullName)
     {
-      // Nested types are shown with '.', but when '&' is present the result is cut from the
-      // original name, and that cut result keeps any '+'. For example, "A+B&" gives "A+B".
+      // Nested types are shown with '.', and a by-ref type loses its '&'. For example, "A+B&"
+      // gives "A.B".
       string displayName = null;
       if (fullName != null)
       {
@@ -1309,7 +1310,7 @@ namespace SeldaNex
         int index = fullName.IndexOf('&');
         if (index != -1)
         {
-          displayName = fullName.Remove(index);
+          displayName = displayName.Remove(index);
         }
       }
       return displayName;

@@ -4,6 +4,7 @@ using System.Reflection;
 using System.ComponentModel;
 using System.Collections.Generic;
 using System.Text;
+using Utils = SeldaNex.SeldaNex;
 
 namespace SeldaNex
 {

@@ -1,0 +1,9 @@
+namespace Plain
+{
+    public class Thing { public int Value; }
+}
+
+namespace Sample.Shared
+{
+    public class Twin { }
+}
