@@ -29,6 +29,7 @@ namespace SeldaNex
             info = new Info(assembly.ToString(), level);
             if (checkAssembly(assembly.ToString()))
                 return true;
+            assemblyGraph.Add(assembly.ToString());
             assemblyList.Add(info);
             AssemblyName[] assemblyNames;
             assemblyNames = assembly.GetReferencedAssemblies();
@@ -61,8 +62,8 @@ namespace SeldaNex
                 assemblyNames = item.GetReferencedAssemblies();
                 for (int i = assemblyNames.Length - 1; i >= 0; i--)
                 {
-                    // The root's name is never added to the graph, so a reference back to the root
-                    // is checked and pushed again.
+                    // The root's name is in the graph too, so a reference back to the root is not
+                    // checked or pushed again.
                     if (!assemblyGraph.Contains(assemblyNames[i].ToString()))
                     {
                         if (checkAssembly(assemblyNames[i].ToString()))

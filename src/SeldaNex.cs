@@ -74,9 +74,9 @@ namespace SeldaNex
     /// <returns></returns>
     private Assembly CurrentDomain_AssemblyResolve(object sender, ResolveEventArgs args)
     {
-      // Uses only the simple name, the text before the first comma. A name without a comma makes
-      // IndexOf return -1, and Substring then throws.
-      string name = args.Name.Substring(0, args.Name.IndexOf(','));
+      // Uses only the simple name, the text before the first comma, or the whole name when it has
+      // no comma.
+      string name = args.Name.Split(',')[0];
       AssemblyProperty assemblyProperty;
       // Load assembly that doesn't exist
       if (assemblies.TryGetValue(name, out assemblyProperty))
@@ -1342,7 +1342,12 @@ namespace SeldaNex
       {
         // An instance is created by name so that BrowsableProperty can read current values. It is
         // null when the type has no public parameterless constructor.
-        object instance = type.Assembly.CreateInstance(typeName);
+        object instance = null;
+        try
+        {
+          instance = type.Assembly.CreateInstance(typeName);
+        }
+        catch (MissingMethodException) { }
         PropertyDescriptorCollection properties = TypeDescriptor.GetProperties(type);
         foreach (PropertyDescriptor propertyDescription in properties)
         {        
@@ -1411,8 +1416,8 @@ namespace SeldaNex
     }
 
     /// <summary>
-    /// Gives every property a distinct id. On a collision it tries id+1 and normalizes it,
-    /// repeating until the id is free. The first property in sorted order keeps its id.
+    /// Gives every property a distinct id. On a collision it tries id+1, repeating until the id
+    /// is free. The first property in sorted order keeps its id.
     /// </summary>
     private void fixDoubleIds(List<BrowsableProperty> propertyList)
     {
@@ -1423,9 +1428,9 @@ namespace SeldaNex
         id = browsableProperty.id;
         while (ids.ContainsKey(id))
         {
-          // The id is recomputed from id+1. For example, 10020 gives 10021/4 = 2505, and then
-          // 12505.
-          id = GetPropertyId(id += 1);
+          // The next id is tried. Normalizing id+1 again could give the same id back (13334
+          // gives 13333), so it is not normalized.
+          id += 1;
         }
         ids.Add(id, id);
         browsableProperty.id = id;

@@ -35,9 +35,8 @@ namespace SeldaNex
 
         internal static string SerializeReply(Reply reply, Type dataType, string dataName)
         {
-            // Encoding.Default is the system ANSI code page, so the string decodes only if the
-            // serializer wrote the same encoding.
-            return SerializeReply(reply, dataType, dataName, Encoding.Default);
+            // The serializer writes UTF-8, with no byte order mark.
+            return SerializeReply(reply, dataType, dataName, Encoding.UTF8);
         }
 
         internal static string SerializeReply(Reply reply, Type dataType, string dataName, Encoding enc)
@@ -84,7 +83,7 @@ namespace SeldaNex
                 serializers.Add(type.FullName, s);
             }
 
-            MemoryStream memStream = new MemoryStream(Encoding.Default.GetBytes(inputXML), false);
+            MemoryStream memStream = new MemoryStream(Encoding.UTF8.GetBytes(inputXML), false);
             return s.Deserialize(memStream);
         }
 

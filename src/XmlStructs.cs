@@ -1127,14 +1127,16 @@ namespace SeldaNex
                 }
             }
 
-            // The count is of all names, including aliases left out of the lists, so it can exceed
-            // the number of entries.
-            optionsCount = names.Length;
+            // The count is of the entries in the lists; aliases are left out.
+            optionsCount = keys.Count;
             enumNames = enumNameString.ToString();
             this.enumValues = enumValueString.ToString();
-            // Throws when the value is null.
-            int v = (int)val;
-            defaultValue = v.ToString();
+            // Without an instance there is no value, and no default is given.
+            if (val != null)
+            {
+                int v = (int)val;
+                defaultValue = v.ToString();
+            }
             
         }
     }

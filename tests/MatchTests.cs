@@ -21,7 +21,7 @@ namespace SeldaNex.Tests
         [Fact]
         public void IsAssignableFromFollowsTheHostsAndDotNetsRules()
         {
-            IDotNetServices services = new SeldaNex();
+            IDotNetServices services = Load(SampleGui);
             Assert.Equal("true", Assignable(services, Net("System.Int32"), Magic("Numeric")));
             Assert.Equal("false", Assignable(services, Magic("Numeric"), Net("System.String")));
             Assert.Equal("true", Assignable(services, Magic("Alpha"), Net("System.String")));
@@ -36,6 +36,7 @@ namespace SeldaNex.Tests
             Assert.Equal("true", Assignable(services, Net("System.Int32"), Net("System.Int64"), true));
             Assert.Equal("false", Assignable(services, Magic("Numeric", byRef: true), Magic("Numeric")));
             Assert.Equal("TYPE_NOT_FOUND", Assignable(services, Net("No.Such"), Magic("Numeric")));
+            Assert.Equal("true", Assignable(services, Net("System.Object"), Net("Other.Größe")));
         }
 
         [Fact]

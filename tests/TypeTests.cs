@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using Xunit;
 using static SeldaNex.Tests.Host;
@@ -33,6 +34,7 @@ namespace SeldaNex.Tests
             Assert.Contains("Size", statics);
             Assert.DoesNotContain("Move", statics);
             Assert.Equal(new[] { "Label", "Name" }, Names(Reply(services.GetTypesList("Sample.Shapes.ILabel", Method | Property, false, true))));
+            Assert.Equal(new[] { "Maß" }, Names(Reply(services.GetTypesList("Other.Größe", Field, false, true))));
         }
 
         [Fact]
@@ -108,6 +110,15 @@ namespace SeldaNex.Tests
             Assert.Equal("0,5", (string)shade.Attribute("enumValues"));
             Assert.Equal("5", (string)shade.Attribute("defaultValue"));
             Assert.Equal("TYPE_NOT_FOUND", Code(Reply(services.GetBrowsableProperties("Sample.Shapes.Nothing"))));
+
+            // No parameterless constructor: the values are left out.
+            XElement pen = Reply(services.GetBrowsableProperties("Other.Pen")).Descendants("BrowsableProperty").Single();
+            Assert.Equal("Light,Dark", (string)pen.Attribute("enumNames"));
+            Assert.Null(pen.Attribute("defaultValue"));
+            // Both names hash to the id 13333.
+            string tally = null;
+            Assert.True(Task.Run(() => tally = services.GetBrowsableProperties("Other.Tally")).Wait(10000));
+            Assert.Equal(2, Reply(tally).Descendants("BrowsableProperty").Select(p => (int)p.Attribute("id")).Distinct().Count());
         }
     }
 }

@@ -51,3 +51,20 @@ namespace Sample.Shared
 {
     public class Twin { }
 }
+
+namespace Other
+{
+    public class Pen
+    {
+        public Pen(int width) { }
+        public Sample.Shapes.Shade Shade { get; set; }
+    }
+
+    public class Tally
+    {
+        public int Count85593898 { get; set; }
+        public int Count85593899 { get; set; }
+    }
+
+    public class Größe { public int Maß; }
+}
