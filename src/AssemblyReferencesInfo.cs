@@ -23,16 +23,14 @@ namespace SeldaNex
         {
             ArrayList assemblyGraph = new ArrayList();
             ArrayList assemblyList = new ArrayList();
-            System.Collections.Stack AssembliesStack = new System.Collections.Stack();
-            Info info = null;
+            Stack AssembliesStack = new Stack();
             int level = 0;
-            info = new Info(assembly.ToString(), level);
+            Info info = new Info(assembly.ToString(), level);
             if (checkAssembly(assembly.ToString()))
                 return true;
             assemblyGraph.Add(assembly.ToString());
             assemblyList.Add(info);
-            AssemblyName[] assemblyNames;
-            assemblyNames = assembly.GetReferencedAssemblies();
+            AssemblyName[] assemblyNames = assembly.GetReferencedAssemblies();
             level++;
             // Pushing in reverse order makes the first listed reference pop first, so the walk
             // follows the declared reference order.
@@ -69,8 +67,7 @@ namespace SeldaNex
                         if (checkAssembly(assemblyNames[i].ToString()))
                             return true;
                         assemblyGraph.Add(assemblyNames[i].ToString());
-                        Info newInfo = new Info(assemblyNames[i].ToString(), level);
-                        AssembliesStack.Push(newInfo);
+                        AssembliesStack.Push(new Info(assemblyNames[i].ToString(), level));
                     }
                 }
             }

@@ -166,8 +166,7 @@ namespace SeldaNex
 
         internal override ElementDetailedInfo ToElementDetailedInfo()
         {
-            ElementDetailedInfo edi = new ElementDetailedInfo(Type);
-            return edi;
+            return new ElementDetailedInfo(Type);
         }
 
         #region IReflectableData Members

@@ -127,8 +127,8 @@ namespace SeldaNex
         SetError(e, reply);
       }
       string result = XMLUtils.SerializeReply(reply, typeof(AssemblyBasicProperties), "AssemblyName");
-      Log.LeaveMethod(result.ToString());
-      return result.ToString();
+      Log.LeaveMethod(result);
+      return result;
     }
 
     public bool IsValidAssembly(string path)
@@ -332,7 +332,7 @@ namespace SeldaNex
       {
         SetError(ex, reply);
       }
-      string result = XMLUtils.SerializeReply(reply, typeof(CompiledAssembyProperties), "CompiledCode", UTF8Encoding.UTF8);
+      string result = XMLUtils.SerializeReply(reply, typeof(CompiledAssembyProperties), "CompiledCode", Encoding.UTF8);
       Log.LeaveMethod(result);
       return result;
     }
@@ -1120,9 +1120,7 @@ namespace SeldaNex
       {
         throw new DotNetException(new Result(ResultCode.INVALID_TYPE, typeProperties + " is not a type"));
       }
-      Type result = ((TypeProperties)typeProperties).Type;
-
-      return result;
+      return ((TypeProperties)typeProperties).Type;
     }
 
     /// <summary>
@@ -1222,8 +1220,6 @@ namespace SeldaNex
         //clr add default constructor for valuetype - see.net reflector
         Signature valueTypeDefaultCtor = new Signature(".ctor", null, new RetVal(type), type.FullName);
 
-        valueTypeDefaultCtor.Retval = new RetVal(type);
-
         results.Add(valueTypeDefaultCtor);        
       }
 
@@ -1288,8 +1284,7 @@ namespace SeldaNex
         throw new DotNetException(new Result(ResultCode.MEMBER_NOT_FOUND, eventsInfo.Name + "is not a delegate."));
       }
 
-      ParameterInfo[] methodsParams = invokeMethod.GetParameters();
-      return methodsParams;
+      return invokeMethod.GetParameters();
     }
 
     //------------------------************* Utils Functions ***************-----------------------
@@ -1642,8 +1637,7 @@ namespace SeldaNex
       }
       // Null means two or more candidates are still equally good, and matchMemeber reports that as
       // an ambiguous signature.
-      MemberInfo result = matchedMemebers.Count == 1 ? matchedMemebers[0].member : null;
-      return result;
+      return matchedMemebers.Count == 1 ? matchedMemebers[0].member : null;
     }
 
 
@@ -1782,7 +1776,7 @@ namespace SeldaNex
       // An unknown language is rejected before any provider is created.
       if (!CodeDomProvider.IsDefinedLanguage(language))
       {
-        throw new DotNetException(new Result(ResultCode.PROVIDER_NOT_CONFIGURED, @"There is no provider configured for input language """ + language + @""".")); ;
+        throw new DotNetException(new Result(ResultCode.PROVIDER_NOT_CONFIGURED, @"There is no provider configured for input language """ + language + @"""."));
       }
       // The v3.5 C# provider is used only when the provider type has an options constructor and
       // the language name is exactly "CSharp".
@@ -1947,8 +1941,7 @@ namespace SeldaNex
       // Without this option the provider compiles at the default language version. The option is
       // required for LINQ.
       extraCompilerProviderOptions.Add("CompilerVersion", "v3.5");
-      Microsoft.CSharp.CSharpCodeProvider csharpCompiler = new Microsoft.CSharp.CSharpCodeProvider(extraCompilerProviderOptions);
-      return csharpCompiler;
+      return new Microsoft.CSharp.CSharpCodeProvider(extraCompilerProviderOptions);
     }
         /// <summary>
     /// Checks weather the executing qssembly of invokation has a Forms namespace as required to run in GUI threat

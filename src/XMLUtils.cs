@@ -46,8 +46,7 @@ namespace SeldaNex
             serializer.Serialize(memStream, reply);
             // GetBuffer returns the whole internal buffer, so the length must be bounded by the
             // stream Length, not the buffer size.
-            string res = enc.GetString(memStream.GetBuffer(), 0, (int)memStream.Length);
-            return res;
+            return enc.GetString(memStream.GetBuffer(), 0, (int)memStream.Length);
         }
 
         /// <summary>

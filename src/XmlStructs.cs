@@ -540,14 +540,13 @@ namespace SeldaNex
             {
                 case MemberTypes.Event: {
                     // set Event properties
-                    EventInfo eventInfo = (EventInfo)m;
                     this.isStatic = Utils.isMemeberStatic(m);
                 } 
                 break;
                 
                 case MemberTypes.Field: {
                     // set Field properties
-                    System.Reflection.FieldInfo fieldInfo = (System.Reflection.FieldInfo)m;
+                    FieldInfo fieldInfo = (FieldInfo)m;
                     this.fullTypeName = fieldInfo.FieldType.FullName;
                     // Const (literal) fields count as read-only along with readonly ones.
                     this.isReadOnly = fieldInfo.IsInitOnly || fieldInfo.IsLiteral;
@@ -567,7 +566,7 @@ namespace SeldaNex
                 break;
                 case MemberTypes.Method: {
                     // set Method properties
-                    System.Reflection.MethodInfo methodInfo = (System.Reflection.MethodInfo)m;
+                    MethodInfo methodInfo = (MethodInfo)m;
                     // A method reports its return type here, not its declaring type as
                     // constructors do.
                     this.fullTypeName = methodInfo.ReturnParameter.ParameterType.FullName;
@@ -579,7 +578,7 @@ namespace SeldaNex
                 
                 case MemberTypes.Property: {
                     // set Property properties
-                    System.Reflection.PropertyInfo propertyInfo = (System.Reflection.PropertyInfo)m;
+                    PropertyInfo propertyInfo = (PropertyInfo)m;
                     this.fullTypeName = propertyInfo.PropertyType.FullName;
                     // Accessors must be public; a property with only a non-public setter reports
                     // canWrite false.
@@ -593,7 +592,7 @@ namespace SeldaNex
                 case MemberTypes.TypeInfo:
                 case MemberTypes.NestedType: {
                     // set Type properties
-                    System.Type t = (System.Type)m;
+                    Type t = (Type)m;
                     this.fullTypeName = t.FullName;
                     this.byRef = t.IsByRef;
                     this.isArray = t.IsArray;
@@ -605,10 +604,9 @@ namespace SeldaNex
                     if (this.isAbstract && t.IsSealed)
                         this.isStatic = true;
                     this.hasIndexer = Utils.HasIndexer(t);
-                    System.Reflection.AssemblyName an = m.Module.Assembly.GetName(); 
                     // Types carry the hash of their assembly's short name instead of a hash of
                     // their own.
-                    this.assemblyHashCode = DotNetUtils.GetHashCode(an.Name);
+                    this.assemblyHashCode = DotNetUtils.GetHashCode(m.Module.Assembly.GetName().Name);
                 }
                 break;
             }
@@ -720,7 +718,7 @@ namespace SeldaNex
             displayTypeName = Utils.FullName2DisplayName(param.ParameterType.FullName);
             // An out parameter is also by-ref, so isByRef is set only for plain ref parameters to
             // keep the two exclusive.
-            isOut = ((param.Attributes & ParameterAttributes.Out)) == 0 ? false : true;
+            isOut = (param.Attributes & ParameterAttributes.Out) != 0;
             if (!isOut)
                 isByRef = param.ParameterType.IsByRef;
             // Only the last parameter can be a params array, so the check is skipped for the
@@ -1041,9 +1039,9 @@ namespace SeldaNex
         /// Looks the property up on the component type; when overloads such as indexers make the
         /// name ambiguous, the first public instance match is used.
         /// </summary>
-        private static System.Reflection.PropertyInfo getProperty(PropertyDescriptor prop)
+        private static PropertyInfo getProperty(PropertyDescriptor prop)
         {
-            System.Reflection.PropertyInfo prp = null;
+            PropertyInfo prp = null;
             try
             {
                 prp = prop.ComponentType.GetProperty(prop.Name);
@@ -1060,9 +1058,9 @@ namespace SeldaNex
         /// <summary>
         /// ctor
         /// </summary>
-        public BrowsableProperty(System.ComponentModel.PropertyDescriptor prop, object instance)
+        public BrowsableProperty(PropertyDescriptor prop, object instance)
         {
-            System.Reflection.PropertyInfo prp = getProperty(prop);
+            PropertyInfo prp = getProperty(prop);
             // A property without a setter is reported read-only even if the descriptor allows
             // editing.
             if (!prp.CanWrite)
@@ -1078,7 +1076,7 @@ namespace SeldaNex
             // The id is derived from the name hash, so properties of the same name get the same
             // id.
             id = Utils.GetPropertyId(DotNetUtils.GetHashCode(name));
-            System.Type type = prop.PropertyType;
+            Type type = prop.PropertyType;
             typeName = type.FullName;
             storageAttr = MagicType.getMagicStorage(type);
             picture = MagicType.getPicture(type);
@@ -1100,8 +1098,8 @@ namespace SeldaNex
         private void setEnumsData(Type type, object val)
         {
             Dictionary<int, string> optionsDic = new Dictionary<int, string>();
-            System.Array names = Enum.GetNames(type);
-            System.Array enumValues = Enum.GetValues(type);
+            Array names = Enum.GetNames(type);
+            Array enumValues = Enum.GetValues(type);
             for (int i = 0; i < enumValues.Length; i++)
             {
                 // The unboxing cast needs an enum whose underlying type is int; other underlying
@@ -1255,7 +1253,7 @@ namespace SeldaNex
 
         internal MagicTypeDesciption(MagicType mt)
         {
-            storageAttr = (StorageAttr)mt.StorageAttr;
+            storageAttr = mt.StorageAttr;
             byRef = mt.byRef;
             if (mt is VectorType)
             {
