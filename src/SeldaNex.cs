@@ -302,10 +302,10 @@ namespace SeldaNex
       {
         SetError(e, reply);
       }
-      string cr = XMLUtils.SerializeReply(reply, typeof(bool?), "IsAssignableFrom");
-      Log.LeaveMethod(cr);
+      string result = XMLUtils.SerializeReply(reply, typeof(bool?), "IsAssignableFrom");
+      Log.LeaveMethod(result);
 
-      return cr;
+      return result;
     }
     /// <summary>
     /// Compile Code
@@ -1876,7 +1876,7 @@ namespace SeldaNex
     /// </summary>
     private string GetComplieOptions(bool mobile, CompilerParameters param, string language, string compactFrameworkPath)
     {
-      StringBuilder cp = new StringBuilder();
+      StringBuilder options = new StringBuilder();
       bool isCSharp = language.Equals("CSharp");
       if (mobile)
       {
@@ -1885,7 +1885,7 @@ namespace SeldaNex
           // A mobile C# build leaves out the default config and the standard library and defines
           // the device symbols. It references the compact framework mscorlib from
           // compactFrameworkPath instead.
-          cp.Append("/noconfig /nostdlib /define:PocketPC;WindowsCE ");
+          options.Append("/noconfig /nostdlib /define:PocketPC;WindowsCE ");
         }
         param.ReferencedAssemblies.Add(Path.Combine(compactFrameworkPath, "WindowsCE\\mscorlib.dll"));
       }
@@ -1923,11 +1923,11 @@ namespace SeldaNex
         // are used for them.
         if (isCSharp)
         {
-          cp.Append(libPath);
+          options.Append(libPath);
         }
       }
 
-      return cp.ToString();
+      return options.ToString();
     }
 
     /// <summary>
